@@ -1233,10 +1233,8 @@ namespace Sudoku2
         /// <param name="arrBinary">Array of bytes</param>
         public void LoadUndoStackFromBinary(byte[] arrBinary)
         {
-            // Only a blob with exactly two bytes per move already on the undo stack is accepted,
-            // so this restores the contents of an existing history of the same length and never
-            // changes how many moves there are.
-            if (arrBinary.Length == m_stackUndoMoves.Count * 2)
+            // Any blob of whole moves, two bytes each, is accepted and replaces the undo stack.
+            if (arrBinary.Length % 2 == 0)
             {
                 Move move;
 
@@ -1747,8 +1745,8 @@ namespace Sudoku2
         {
             int iMask = 0;
             int iBit = 1;
-            // Each group takes 16 slots no matter the board size, so group g starts at index g*16.
-            int iPos2 = iPos << 4;
+            // Each group takes m_iValCount slots, so group g starts at index g*m_iValCount.
+            int iPos2 = iPos * m_iValCount;
 
             for (int iVal = 0; iVal < m_iValCount; iVal++)
             {
@@ -1786,7 +1784,7 @@ namespace Sudoku2
         {
         }
 
-        public ValCount16(ValCount9 valCount) : this ()
+        public ValCount16(ValCount16 valCount) : this ()
         {
             valCount.CopyTo(this);
         }
