@@ -240,9 +240,9 @@ namespace Sudoku2
         /// </summary>
         public void Clear()
         {
-            // Undo runs first so the cleared cells are not left on the history; the loop then
-            // erases whatever remains, including fixed cells, without recording.
-            UndoAllMove(true);
+            // Undo runs first, not redoable, so neither the undo nor the redo history is left;
+            // the loop then erases whatever remains, including fixed cells, without recording.
+            UndoAllMove(false);
             for (int iPos = 0; iPos < m_iBoardSize; iPos++)
             {
                 if (m_arrBoardVal[iPos] != 0)

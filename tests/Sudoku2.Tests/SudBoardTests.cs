@@ -254,6 +254,8 @@ namespace Sudoku2.Tests
             board.Clear();
             Assert.Equal(0, board.UsedCell);
             Assert.True(board.IsValueValid(new CellPos(3, 0), 7));
+            Assert.Equal(0, board.RedoMoveCount);
+            Assert.False(board.RedoMove(out ptCellPos));
         }
 
         [Fact]
