@@ -7,7 +7,7 @@ using Xunit;
 namespace Sudoku2.Tests
 {
     /// <summary>
-    /// Jobs L10 and L11: full boards and puzzles.
+    /// Full boards and puzzles.
     /// </summary>
     public class SudBoardGeneratorTests
     {

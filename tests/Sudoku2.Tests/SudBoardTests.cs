@@ -5,7 +5,7 @@ using Xunit;
 namespace Sudoku2.Tests
 {
     /// <summary>
-    /// Jobs L1 to L9: plays, cycling, candidates, undo and redo, solving, copies, history and squares.
+    /// Plays, cycling, candidates, undo and redo, solving, copies, history and squares.
     /// </summary>
     public class SudBoardTests
     {

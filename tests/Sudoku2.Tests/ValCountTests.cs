@@ -4,7 +4,7 @@ using Xunit;
 namespace Sudoku2.Tests
 {
     /// <summary>
-    /// Job L12: value counts per group.
+    /// Value counts per group.
     /// </summary>
     public class ValCountTests
     {
