@@ -871,18 +871,15 @@ namespace Sudoku2
                 {
                     int iVal;
 
-                    // The names are crossed over: bRowTest follows the column counts and bColTest
-                    // the line counts, and each flag gates the block that scans the matching
-                    // group.
-                    bool bRowTest = m_ColValCount.FreeSlot(iStrip) != 0;
-                    bool bColTest = m_LineValCount.FreeSlot(iStrip) != 0;
+                    bool bColTest = m_ColValCount.FreeSlot(iStrip) != 0;
+                    bool bRowTest = m_LineValCount.FreeSlot(iStrip) != 0;
                     bool bSqrTest = m_SqrValCount.FreeSlot(iStrip) != 0;
 
                     if (bRowTest || bColTest || bSqrTest)
                         for (iVal = 1; iVal <= m_iLineSize && bFillOk; iVal++)
                         {
                             // Check rows
-                            if (bColTest && bFillOk)
+                            if (bRowTest && bFillOk)
                             {
                                 if (m_LineValCount[iStrip, iVal] == 0)
                                 {
@@ -918,7 +915,7 @@ namespace Sudoku2
                             }
 
                             // Check cols
-                            if (bRowTest && bFillOk)
+                            if (bColTest && bFillOk)
                             {
                                 if (m_ColValCount[iStrip, iVal] == 0)
                                 {
