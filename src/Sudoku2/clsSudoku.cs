@@ -1233,9 +1233,7 @@ namespace Sudoku2
             // Any blob of whole moves, two bytes each, is accepted and replaces the undo stack.
             if (arrBinary.Length % 2 == 0)
             {
-                Move move;
-
-                move = new Move();
+                Move move = new Move();
 
                 Stack<Move> lst = new Stack<Move>(m_stackUndoMoves.Count);
 
@@ -1381,8 +1379,8 @@ namespace Sudoku2
             bool bIsValid = false;
 
             int iSqr = m_arrPosToSqr[iPos];
-            int iRow = iPos / 9;
-            int iCol = iPos % 9;
+            int iRow = iPos / m_iLineSize;
+            int iCol = iPos % m_iLineSize;
 
             if (m_SqrValCount[iSqr, iVal] == 0 && m_LineValCount[iRow, iVal] == 0 && m_ColValCount[iCol, iVal] == 0)
             {
@@ -1516,11 +1514,10 @@ namespace Sudoku2
         // Génère un damier terminée (de façon randomisée)
         public void GenerateFullBoard(Random rnd, SudBoard sudBoard, out int iTryCount)
         {
-            byte[] arrValues = null;
             // One row of LineSize entries per cell: 81*9 = 729 bytes for 9x9 and 256*16 = 4096
             // bytes for 16x16.
             int iSize = sudBoard.BoardSize * sudBoard.LineSize;
-            arrValues = new byte[iSize];
+            byte[] arrValues = new byte[iSize];
 
             iTryCount = 0;
 
@@ -1623,9 +1620,7 @@ namespace Sudoku2
 
             for (; iBoardIndex < iBoardCount && !m_bCancel; iBoardIndex++)
             {
-                SudBoard Board = m_arrSudBoard[iBoardIndex];
-
-                GenerateBoard(rnd, Board, iBoardIndex, spanTimeOut, iTiledCount, eLevel);
+                GenerateBoard(rnd, m_arrSudBoard[iBoardIndex], iBoardIndex, spanTimeOut, iTiledCount, eLevel);
             }
 
             ProgressEventArg e = new ProgressEventArg();
