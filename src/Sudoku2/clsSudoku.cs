@@ -1738,11 +1738,11 @@ namespace Sudoku2
             int iMask = 0;
             int iBit = 1;
             // Each group takes m_iValCount slots, so group g starts at index g*m_iValCount.
-            int iPos2 = iPos * m_iValCount;
+            int iOffset = iPos * m_iValCount;
 
             for (int iVal = 0; iVal < m_iValCount; iVal++)
             {
-                if (m_arrCount[iPos2++] != 0)
+                if (m_arrCount[iOffset++] != 0)
                 {
                     iMask |= iBit;
                 }
@@ -1792,21 +1792,21 @@ namespace Sudoku2
 
         public override void Add(int iPos, int iVal, int iInc)
         {
-            int iPosStrip = (iPos << 4) + iVal - 1;
-            int iVal2 = m_arrCount[iPosStrip];
+            int iOffset = (iPos << 4) + iVal - 1;
+            int iState = m_arrCount[iOffset];
 
             // The used-slot count for a group changes only when a value's count moves between 0
             // and 1, so duplicates change the count but not the used-slot total.
-            if (iInc == -1 && iVal2 == 1)
+            if (iInc == -1 && iState == 1)
             {
                 m_arrUsedSlotPerGroup[iPos]--;
             }
-            else if (iInc == 1 && iVal2 == 0)
+            else if (iInc == 1 && iState == 0)
             {
                 m_arrUsedSlotPerGroup[iPos]++;
             }
 
-            m_arrCount[iPosStrip] += (short)iInc;
+            m_arrCount[iOffset] += (short)iInc;
         }
 
     }
